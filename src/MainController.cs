@@ -25,9 +25,13 @@ public class MainController : MonoBehaviour
     {
         if (Screen.height > Screen.width) //portrait mode
         {
+            canvasPortraitGo.SetActive(true);
+            canvasLandscapeGo.SetActive(false);
         }
         else // landscape
         {
+            canvasPortraitGo.SetActive(false);
+            canvasLandscapeGo.SetActive(true);
         }
     }
 
@@ -36,9 +40,13 @@ public class MainController : MonoBehaviour
     {
         if (Screen.height > Screen.width) //portrait mode
         {
+            canvasPortraitGo.SetActive(true);
+            canvasLandscapeGo.SetActive(false);
         }
         else // landscape
         {
+            canvasPortraitGo.SetActive(false);
+            canvasLandscapeGo.SetActive(true);
         }
 
 

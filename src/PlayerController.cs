@@ -121,6 +121,7 @@ public class PlayerController : MonoBehaviour {
 			score = 0;
 		}
 		scoreTx.text = score.ToString ();
+		scoreLandscapeTx.text = score.ToString ();
 	}
 
 	void Update () {

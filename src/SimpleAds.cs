@@ -53,9 +53,9 @@ public class SimpleAds : MonoBehaviour
         if (result == ShowResult.Finished)
         {
             Debug.Log("Video completed - Offer a reward to the player");
-            // The rescue flag is stored before scene "A" reloads.
+            // The rescue flag is stored before the scene reloads.
             PlayerPrefs.SetInt("isRescued",1);
-            SceneManager.LoadScene("A");
+            SceneManager.LoadScene("MainScene");
         }
         else if (result == ShowResult.Skipped)
         {
