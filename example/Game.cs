@@ -50,7 +50,7 @@ public static class Game
         pc.audioHolder = audioHolder;
         pc.yellowShineGo = Engine.Prefab(new GameObject("Yellow shine"));
         pc.scoreTx = Label("Score", mc.canvasPortraitGo, "0");
-        pc.scoreLandscapeTx = Label("Score", mc.canvasLandscapeGo, "0");
+        pc.scoreLandscapeTx = Label("Score (landscape)", mc.canvasLandscapeGo, "0");
         pc.hiScoreTx = Label("Best", canvas, "0");
         pc.instructionsGo = Label("Instructions", canvas, "tap to start, drag sideways to move, drag down to drop, tap to turn").gameObject;
         pc.gameOverGo = Child("Game over", canvas);

@@ -169,10 +169,10 @@ public class PlayerController : MonoBehaviour {
 
 				CheckIfSpawn ();
 
-				if (!isCharOneStop && !dc.toDrop) {
+				if (!isCharOneStop) {
 					CheckCharOne ();
 				}
-				if (!isCharTwoStop && !isVertical && !dc.toDrop) {
+				if (!isCharTwoStop && !isVertical) {
 					CheckCharTwo ();
 				}
 
@@ -303,9 +303,9 @@ public class PlayerController : MonoBehaviour {
 		timer += Time.deltaTime;
 		if (timer >= speed) {
 			transform.position += new Vector3 (0, -0.225f, 0);
-			transform.position = new Vector3 ((float)Math.Round(transform.position.x,3), (float)Math.Round(transform.position.y,3), (float)Math.Round(transform.position.z,3));
 			timer = 0;
 		}
+		transform.position = new Vector3 ((float)Math.Round(transform.position.x,3), (float)Math.Round(transform.position.y,3), (float)Math.Round(transform.position.z,3));
 
 		if (!isCharOneStop) {
 			charOne.transform.position = transform.position;
@@ -341,15 +341,15 @@ public class PlayerController : MonoBehaviour {
 	void CheckCharOne(){
 		if (charOne.transform.position.y <= -3f) {
 			mc.occupiedSlot.Add (charOne.transform.position);
-			// The details entry is added right after the slot, keeping both lists at the same
+			// The details entry is added with the slot, keeping both lists at the same
 			// index; every later lookup by IndexOf depends on that alignment.
-			mc.occupiedSlotDetails.Add( new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y),float.Parse(charOne.name) ));
 			charOneRt.enabled = false;
 			if (charOneRt.rotation != 0) {
 				// Rotation is turned back to a whole 0 or 180 when the tile lands, so the rounded
 				// angle stored with it can be compared for matches.
 				charOne.transform.Rotate (new Vector3 (0, (180 - charOneRt.rotation), 0));
 			}
+			mc.occupiedSlotDetails.Add( new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y),float.Parse(charOne.name) ));
 			isCharOneStop = true;
 			dc.toDrop = false;
 			audioSource [2].Play ();
@@ -362,11 +362,11 @@ public class PlayerController : MonoBehaviour {
 			// A vertical pair's second tile rests on the first, so it is stopped in the same step.
 			if (isVertical) {
 				mc.occupiedSlot.Add (charTwo.transform.position);
-				mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name)));
 				charTwoRt.enabled = false;
 				if (charTwoRt.rotation != 0) {
 					charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 				}
+				mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name)));
 				isCharTwoStop = true;
 				dc.toDrop = false;
 				if (charTwo.transform.position.y >= 3.3f) {
@@ -382,11 +382,11 @@ public class PlayerController : MonoBehaviour {
 
 			if (mc.occupiedSlot.IndexOf (bottomPosition) != -1) {
 				mc.occupiedSlot.Add (charOne.transform.position);
-				mc.occupiedSlotDetails.Add( new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y),float.Parse(charOne.name) ));
 				charOneRt.enabled = false;
 				if (charOneRt.rotation != 0) {
 					charOne.transform.Rotate (new Vector3 (0, (180 - charOneRt.rotation), 0));
 				}
+				mc.occupiedSlotDetails.Add( new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y),float.Parse(charOne.name) ));
 				isCharOneStop = true;
 				dc.toDrop = false;
 				audioSource [2].Play ();
@@ -402,11 +402,11 @@ public class PlayerController : MonoBehaviour {
 
 				if (isVertical) {
 					mc.occupiedSlot.Add (charTwo.transform.position);
-					mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name)));
 					charTwoRt.enabled = false;
 					if (charTwoRt.rotation != 0) {
 						charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 					}
+					mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name)));
 					isCharTwoStop = true;
 					dc.toDrop = false;
 					if (charTwo.transform.position.y >= 3.3f) {
@@ -423,11 +423,11 @@ public class PlayerController : MonoBehaviour {
 
 		if (charTwo.transform.position.y <= -3f) {
 			mc.occupiedSlot.Add (charTwo.transform.position);
-			mc.occupiedSlotDetails.Add( new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name) ));
 			charTwoRt.enabled = false;
 			if (charTwoRt.rotation != 0) {
 				charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 			}
+			mc.occupiedSlotDetails.Add( new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name) ));
 			isCharTwoStop = true;
 			dc.toDrop = false;
 			audioSource [2].Play ();
@@ -440,11 +440,11 @@ public class PlayerController : MonoBehaviour {
 			bottomPosition = new Vector3 ((float)Math.Round(bottomPosition.x,3), (float)Math.Round(bottomPosition.y,3), (float)Math.Round(bottomPosition.z,3));
 			if (mc.occupiedSlot.IndexOf (bottomPosition) != -1) {
 				mc.occupiedSlot.Add (charTwo.transform.position);
-				mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name)));
 				charTwoRt.enabled = false;
 				if (charTwoRt.rotation != 0) {
 					charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 				}
+				mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y),float.Parse(charTwo.name)));
 				isCharTwoStop = true;
 				dc.toDrop = false;
 				audioSource [2].Play ();
@@ -529,11 +529,11 @@ public class PlayerController : MonoBehaviour {
 
 		if (charOne.transform.position.y <= -3f && !isCharOneStop) {
 			mc.occupiedSlot.Add (charOne.transform.position);
-			mc.occupiedSlotDetails.Add( new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y),float.Parse(charOne.name) ));
 			charOneRt.enabled = false;
 			if (charOneRt.rotation != 0) {
 				charOne.transform.Rotate (new Vector3 (0, (180 - charOneRt.rotation), 0));
 			}
+			mc.occupiedSlotDetails.Add( new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y),float.Parse(charOne.name) ));
 			isCharOneStop = true;
 			dc.toDrop = false;
 			audioSource [2].Play ();
@@ -546,11 +546,11 @@ public class PlayerController : MonoBehaviour {
 				charTwo.transform.position = new Vector3 (transform.position.x, transform.position.y + 0.9f, transform.position.z);
 				charTwo.transform.position = new Vector3 ((float)Math.Round(charTwo.transform.position.x,3), (float)Math.Round(charTwo.transform.position.y,3), (float)Math.Round(charTwo.transform.position.z,3));
 				mc.occupiedSlot.Add (charTwo.transform.position);
-				mc.occupiedSlotDetails.Add(new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 				charTwoRt.enabled = false;
 				if (charTwoRt.rotation != 0) {
 					charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 				}
+				mc.occupiedSlotDetails.Add(new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 				isCharTwoStop = true;
 				dc.toDrop = false;
 				if (charTwo.transform.position.y >= 3.3f) {
@@ -564,11 +564,11 @@ public class PlayerController : MonoBehaviour {
 
 				if (mc.occupiedSlot.IndexOf (bottomPosition) != -1) {
 					mc.occupiedSlot.Add (charOne.transform.position);
-					mc.occupiedSlotDetails.Add (new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y), float.Parse(charOne.name)));
 					charOneRt.enabled = false;
 					if (charOneRt.rotation != 0) {
 						charOne.transform.Rotate (new Vector3 (0, (180 - charOneRt.rotation), 0));
 					}
+					mc.occupiedSlotDetails.Add (new Vector3 (charOneIndex, Mathf.RoundToInt(charOne.transform.rotation.eulerAngles.y), float.Parse(charOne.name)));
 					isCharOneStop = true;
 					dc.toDrop = false;
 
@@ -586,11 +586,11 @@ public class PlayerController : MonoBehaviour {
 						charTwo.transform.position = new Vector3 (transform.position.x, transform.position.y + 0.9f, transform.position.z);
 						charTwo.transform.position = new Vector3 ((float)Math.Round(charTwo.transform.position.x,3), (float)Math.Round(charTwo.transform.position.y,3), (float)Math.Round(charTwo.transform.position.z,3));
 						mc.occupiedSlot.Add (charTwo.transform.position);
-						mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 						charTwoRt.enabled = false;
 						if (charTwoRt.rotation != 0) {
 							charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 						}
+						mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 						isCharTwoStop = true;
 						dc.toDrop = false;
 						if (charTwo.transform.position.y >= 3.3f) {
@@ -607,11 +607,11 @@ public class PlayerController : MonoBehaviour {
 			if (charTwo.transform.position.y <= -3f) {
 				if (!isCharTwoStop) {
 					mc.occupiedSlot.Add (charTwo.transform.position);
-					mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 					charTwoRt.enabled = false;
 					if (charTwoRt.rotation != 0) {
 						charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 					}
+					mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 					isCharTwoStop = true;
 					dc.toDrop = false;
 					audioSource [2].Play ();
@@ -627,11 +627,11 @@ public class PlayerController : MonoBehaviour {
 					bottomPosition = new Vector3 ((float)Math.Round(bottomPosition.x,3), (float)Math.Round(bottomPosition.y,3), (float)Math.Round(bottomPosition.z,3));
 					if (mc.occupiedSlot.IndexOf (bottomPosition) != -1) {
 						mc.occupiedSlot.Add (charTwo.transform.position);
-						mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 						charTwoRt.enabled = false;
 						if (charTwoRt.rotation != 0) {
 							charTwo.transform.Rotate (new Vector3 (0, (180 - charTwoRt.rotation), 0));
 						}
+						mc.occupiedSlotDetails.Add (new Vector3 (charTwoIndex, Mathf.RoundToInt(charTwo.transform.rotation.eulerAngles.y), float.Parse(charTwo.name)));
 						isCharTwoStop = true;
 						dc.toDrop = false;
 						audioSource [2].Play ();
