@@ -18,7 +18,6 @@ public static class Game
     {
         Engine.AddScene("MainScene", BuildScene);
         Engine.Load("MainScene");
-        Frames(1);
     }
 
     static void BuildScene()
@@ -157,7 +156,7 @@ public static class Game
         Frames(1);
     }
 
-    static void Frames(int count)
+    public static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
             Engine.Frame(frameTime);

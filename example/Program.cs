@@ -3,6 +3,7 @@
 using System;
 
 Game.Open();
+Game.Frames(1);
 Console.WriteLine(Game.Render());
 for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
     Console.WriteLine(Game.Run(line) ? "> " + line + Environment.NewLine + Game.Render() : Game.Usage);
