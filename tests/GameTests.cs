@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -24,6 +25,7 @@ public class GameTests : IDisposable
         Screen.width = 540;
         Screen.height = 960;
         Advertisement.result = ShowResult.Finished;
+        // Seed 2: the first pair lies flat, as ever; the second stands upright; the third lies flat.
         UnityEngine.Random.InitState(2);
         Game.Open();
     }
@@ -127,12 +129,14 @@ public class GameTests : IDisposable
         Play("right 9");
         Assert.Equal(2.25f, Pc.transform.position.x, 3);
         Play("left 9");
+        // Level with the first pair's top at the left, then slid over onto it.
         WaitUntil(() => Pc.transform.position.y == -2.1f);
         GameObject tile = Pc.charOne;
         Play("right 9");
         Assert.Equal(Cell(4, 1), tile.transform.position);
         Assert.Contains(Cell(4, 1), Mc.occupiedSlot);
 
+        // A flat pair low at the left stops with its second tile beside that column.
         Play("wait 0.9", "left 9");
         WaitUntil(() => Pc.transform.position.y < -2.4f);
         Play("right 9");
@@ -145,6 +149,7 @@ public class GameTests : IDisposable
         Play("tap", "wait 0.9", "drop");
         Assert.Equal(new[] { Cell(2, 0), Cell(3, 0) }, Mc.occupiedSlot);
 
+        // The next pair, dropped on the frame that its fall brings it onto the first pair.
         Play("wait 0.9");
         MoveTo(3);
         WaitUntil(() => Pc.transform.position.y == -1.875f);
@@ -163,6 +168,7 @@ public class GameTests : IDisposable
         Play("wait 0.06");
         Assert.Equal((facing + 180) % 360, Facing(tile));
 
+        // Turned again and dropped mid-turn: it lands with the turn finished, and so stored.
         Play("wait 0.1", "tap", "drop");
         Assert.Equal(facing, Facing(tile));
         Assert.Equal(facing, FacingAt(2, 0));
@@ -174,6 +180,7 @@ public class GameTests : IDisposable
         Play("tap", "wait 0.9");
         DropAt(0);
         DropAt(5);
+        // A flat pair: its first tile over the first pair's second tile, its second over the floor.
         Assert.False(Pc.isVertical);
         MoveTo(1);
         GameObject one = Pc.charOne, two = Pc.charTwo, waiting = Pc.charOneWaiting;
@@ -194,9 +201,12 @@ public class GameTests : IDisposable
     [Fact]
     public void TouchingTilesOfOneKindAndFacingBlinkThenGoForTenPointsEachAndWhatFallsClearsInTurn()
     {
+        // One ordinary kind: each pair is that kind, front and back.
         Pc.charGo = new[] { Pc.charGo[0], Pc.charGo[4] };
         Play("tap", "wait 0.9");
         DropAt(0);
+        // The upright pair lands on the second tile, turned to its facing; once both go, the
+        // pair's top tile, of the other facing, falls beside the first tile, which has that one.
         Assert.True(Pc.isVertical);
         Face(FacingAt(1, 0));
         MoveTo(1);
@@ -216,6 +226,7 @@ public class GameTests : IDisposable
     [Fact]
     public void TwoTouchingSpecialTilesClearTheirRowAndOneOnTheOtherTheRowBelowToo()
     {
+        // Special tiles alone; seed 2 gives three flat pairs, then an upright one.
         Pc.charGo = new[] { Pc.charGo[4] };
         Play("tap", "wait 0.9");
         DropAt(0);
@@ -231,6 +242,7 @@ public class GameTests : IDisposable
         Face(FacingAt(1, 0));
         MoveTo(1);
         Play("drop", "wait 0.6");
+        // Its row (one tile) and the whole floor row (four), but not the top tile of the pair.
         Assert.Equal("90", Shown("Score"));
         Assert.Equal(new[] { Cell(1, 0) }, Mc.occupiedSlot);
     }
@@ -257,7 +269,9 @@ public class GameTests : IDisposable
         DropAt(0);
         Face(FacingAt(1, 0));
         MoveTo(1);
-        Play("drop", "wait 0.6", "back");
+        Play("drop", "wait 0.6");
+        Assert.Equal("20", Shown("Score"));
+        Play("back");
         Assert.Empty(Mc.occupiedSlot);
         Assert.Equal("0", Shown("Score"));
         Assert.NotNull(Shown("Instructions"));
@@ -293,7 +307,7 @@ public class GameTests : IDisposable
     [Fact]
     public void TheDefaultAdIsShownWhenReady()
     {
-        Play("wait 0.02");
+        Play("wait 0.02"); // SimpleAds.Start initialises the ads
         int shown = Advertisement.timesShown;
         Play("ad");
         Assert.Equal(shown + 1, Advertisement.timesShown);
@@ -317,6 +331,7 @@ public class GameTests : IDisposable
     [Fact]
     public void TilesOfOtherKindsOrFacingsStayAndAPairOfOneKindNeverLandsAsAMatch()
     {
+        // Seed 2: column 2 gets an upright pair of two kinds with one facing, then one of one kind.
         Play("tap", "wait 0.9");
         foreach (int column in new[] { 0, 2, 3, 5, 2 })
             DropAt(column);
@@ -336,12 +351,13 @@ public class GameTests : IDisposable
     {
         Pc.charGo = new[] { Pc.charGo[0], Pc.charGo[4] };
         Play("tap", "wait 0.9");
-        var specials = new System.Collections.Generic.List<int>();
+        List<int> specials = new List<int>();
         for (int spawn = 2; spawn <= 25; spawn++)
         {
             WaitUntil(() => Pc.charOneWaiting != Pc.spawnGo);
             if (Pc.charOneWaiting.name == "S(Clone)")
                 specials.Add(spawn);
+            // The lowest column, the pair turned to match the tile it lands on, so the board keeps clearing.
             int column = Enumerable.Range(0, 5).OrderBy(c => Mc.occupiedSlot.Count(slot => slot.x == Cell(c, 0).x)).First();
             int height = Mc.occupiedSlot.Count(slot => slot.x == Cell(column, 0).x);
             if (height > 0)
