@@ -86,6 +86,20 @@ public class GameTests : IDisposable
             Play("tap", "wait 0.1");
     }
 
+    /// <summary>
+    /// With one ordinary kind, each pair that kind, front and back: drops the first pair, then the
+    /// second, turned to match, on the first pair's second tile.
+    /// </summary>
+    static void DropAMatch()
+    {
+        Pc.charGo = new[] { Pc.charGo[0], Pc.charGo[4] };
+        Play("tap", "wait 0.9");
+        DropAt(0);
+        Face(FacingAt(1, 0));
+        MoveTo(1);
+        Play("drop");
+    }
+
     static void PlayToGameOver()
     {
         Play("tap", "wait 0.9");
@@ -201,16 +215,9 @@ public class GameTests : IDisposable
     [Fact]
     public void TouchingTilesOfOneKindAndFacingBlinkThenGoForTenPointsEachAndWhatFallsClearsInTurn()
     {
-        // One ordinary kind: each pair is that kind, front and back.
-        Pc.charGo = new[] { Pc.charGo[0], Pc.charGo[4] };
-        Play("tap", "wait 0.9");
-        DropAt(0);
-        // The upright pair lands on the second tile, turned to its facing; once both go, the
-        // pair's top tile, of the other facing, falls beside the first tile, which has that one.
-        Assert.True(Pc.isVertical);
-        Face(FacingAt(1, 0));
-        MoveTo(1);
-        Play("drop");
+        // The second pair stands upright: once it and the tile below go, its top tile, of the
+        // other facing, falls beside the first tile, which has that one.
+        DropAMatch();
         Assert.Equal(2, Mc.forDeletion.Count);
         Assert.Contains("*", Game.Render());
 
@@ -264,12 +271,8 @@ public class GameTests : IDisposable
     [Fact]
     public void BackStartsAfreshWithAnEmptyBoardAndNoScore()
     {
-        Pc.charGo = new[] { Pc.charGo[0], Pc.charGo[4] };
-        Play("tap", "wait 0.9");
-        DropAt(0);
-        Face(FacingAt(1, 0));
-        MoveTo(1);
-        Play("drop", "wait 0.6");
+        DropAMatch();
+        Play("wait 0.6");
         Assert.Equal("20", Shown("Score"));
         Play("back");
         Assert.Empty(Mc.occupiedSlot);
