@@ -130,10 +130,7 @@ namespace UnityEngine
         {
             gameObject.Detach();
             parent = newParent;
-            if (newParent == null)
-                Engine.roots.Add(gameObject);
-            else
-                newParent.children.Add(this);
+            newParent.children.Add(this);
         }
     }
 

@@ -202,9 +202,8 @@ public class GameTests : IDisposable
 
         Assert.Equal(Cell(1, 1), one.transform.position);
         Assert.Equal(Cell(2, 0), two.transform.position);
-        foreach (GameObject tile in new[] { one, two })
+        foreach ((GameObject tile, Vector3 details) in new[] { (one, Details(1, 1)), (two, Details(2, 0)) })
         {
-            Vector3 details = Mc.occupiedSlotDetails[Mc.occupiedSlot.IndexOf(tile.transform.position)];
             Assert.Equal(float.Parse(tile.name), details.z);
             Assert.Equal(Facing(tile), details.y);
         }
