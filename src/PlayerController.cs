@@ -748,6 +748,10 @@ public class PlayerController : MonoBehaviour {
 					}
 				}
 				foreach (Vector3 element in mc.forDeletionTwo) {
+					// A tile of an ordinary match in a cleared row is already gone with the first loop.
+					if (mc.forDeletion.IndexOf (element) != -1) {
+						continue;
+					}
 					Destroy(GameObject.Find(element.z.ToString()));
 					Instantiate (yellowShineGo, mc.occupiedSlot [mc.occupiedSlotDetails.IndexOf (element)], Quaternion.identity);
 					mc.occupiedSlot.RemoveAt (mc.occupiedSlotDetails.IndexOf (element));

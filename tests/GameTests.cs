@@ -254,6 +254,27 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void AnOrdinaryMatchInARowThatASpecialPairClearsGoesOnce()
+    {
+        // One ordinary kind; the second and third spawns made special through their counter.
+        // Seed 2: the first pair lies flat, back then front; the second stands upright; the
+        // third lies flat, its ordinary tile facing the other way from its special one.
+        Pc.charGo = new[] { Pc.charGo[0], Pc.charGo[4] };
+        Play("tap");
+        Pc.specialCounter = 20;
+        Play("wait 0.9");
+        DropAt(3);
+        Pc.specialCounter = 30;
+        DropAt(0);
+        Face(FacingAt(0, 0));
+        MoveTo(1);
+        Play("drop", "wait 0.6");
+        // The floor row of five, two of them also an ordinary match, then the top tile falls.
+        Assert.Equal("50", Shown("Score"));
+        Assert.Equal(new[] { Cell(0, 0) }, Mc.occupiedSlot);
+    }
+
+    [Fact]
     public void AFullColumnEndsTheGameAndKeepsTheBestScoreForTheNextGame()
     {
         PlayToGameOver();
