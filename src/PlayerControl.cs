@@ -79,8 +79,14 @@ public class PlayerControl : MonoBehaviour
                 GoDown();
                 CheckIfSpawn();
 
-                CheckCharOne();
-                CheckCharTwo();
+                if (!isCharOneStop)
+                {
+                    CheckCharOne();
+                }
+                if (!isCharTwoStop)
+                {
+                    CheckCharTwo();
+                }
 
                 // Both tiles must stop before promoting; a landed tile stays stopped while the
                 // other keeps falling with the pivot.
@@ -97,6 +103,11 @@ public class PlayerControl : MonoBehaviour
 
                     charOneRt.enabled = true;
                     charTwoRt.enabled = true;
+
+                    // The promoted pair falls from the spawn point, both tiles moving again.
+                    isCharOneStop = false;
+                    isCharTwoStop = false;
+                    transform.position = spawnGo.transform.position;
                 }
             }
 
@@ -122,10 +133,15 @@ public class PlayerControl : MonoBehaviour
             (float)System.Math.Round(transform.position.y, 3), 
             (float)System.Math.Round(transform.position.z, 3)
             );
-            // Both tiles are snapped to the pivot every step, including a tile that has already
-            // stopped.
-            charOne.transform.position = transform.position;
-            charTwo.transform.position = new Vector3(transform.position.x + 0.9f, transform.position.y, transform.position.z);
+            // Only a tile that has not stopped is snapped to the pivot; a landed one keeps its slot.
+            if (!isCharOneStop)
+            {
+                charOne.transform.position = transform.position;
+            }
+            if (!isCharTwoStop)
+            {
+                charTwo.transform.position = new Vector3(transform.position.x + 0.9f, transform.position.y, transform.position.z);
+            }
             timer = 0;
         }
     }
@@ -250,7 +266,11 @@ public class PlayerControl : MonoBehaviour
         isCharOneStop = false;
         isCharTwoStop = false;
 
-        transform.position = spawnGo.transform.position;
+        // The pivot starts at the spawn point; a spawn while the pair falls leaves it falling.
+        if (!isStart)
+        {
+            transform.position = spawnGo.transform.position;
+        }
 
         // Each tile independently gets a random facing of 0 or 180 degrees.
         if (Random.Range(0, 2) == 0)
@@ -284,11 +304,10 @@ public class PlayerControl : MonoBehaviour
         (float)System.Math.Round(initialPosition.y, 3), 
         (float)System.Math.Round(initialPosition.z, 3)
         );
-        // Uses Quaternion.identity, so the yAngle chosen just above is not applied to this tile.
         charTwoWaiting = Instantiate(
                         charGo[Random.Range(0, charGo.Length)],
                         initialPosition,
-                        Quaternion.identity
+                        Quaternion.Euler(new Vector3(0, yAngle, 0))
                     );
     }
 }
