@@ -15,7 +15,6 @@ public class RotateTile : MonoBehaviour {
     void Start () {
         mc = GameObject.Find("MainController").GetComponent<MainController>();
         dc = GameObject.Find("GamePad").GetComponent<DragCharacter>();
-        mc = GameObject.Find("MainController").GetComponent<MainController>();
         audioHolder = GameObject.Find("AudioHolder");
         audioSource = audioHolder.GetComponents<AudioSource>();
         
